@@ -1,0 +1,13 @@
+using System.Windows.Forms;
+
+public class Address
+{
+    public static readonly string LAUNCHER_URI = "";
+    public static readonly string LAUNCHER_PATH = "";
+
+    static Address()
+    {
+        LAUNCHER_URI = "https://cdn.updates.example/studybooster/launcher/release/ver{0}.zip";
+        LAUNCHER_PATH = System.IO.Directory.GetParent(Application.StartupPath).Parent.FullName ?? "";
+    }
+}
