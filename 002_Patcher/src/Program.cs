@@ -11,3 +11,17 @@ public class Address
         LAUNCHER_PATH = System.IO.Directory.GetParent(Application.StartupPath).Parent.FullName ?? "";
     }
 }
+
+namespace Patcher
+{
+    static class Program
+    {
+        [System.STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+    }
+}
