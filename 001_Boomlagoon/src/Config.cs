@@ -15,6 +15,8 @@ public class Address
     {
         SERVER_CHECK_URI = "https://api.updates.example/config/studybooster_info";
         CLIENT_URI = "https://cdn.updates.example/studybooster/client/release/ver{0}.zip";
+        SERVER_CHECK_URI = Environment.GetEnvironmentVariable(nameof(SERVER_CHECK_URI)) ?? SERVER_CHECK_URI;
+        CLIENT_URI = Environment.GetEnvironmentVariable(nameof(CLIENT_URI)) ?? CLIENT_URI;
         VERSION_PATH = Application.StartupPath + "\\VersionInfo.json";
     }
 

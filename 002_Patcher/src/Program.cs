@@ -8,6 +8,7 @@ public class Address
     static Address()
     {
         LAUNCHER_URI = "https://cdn.updates.example/studybooster/launcher/release/ver{0}.zip";
+        LAUNCHER_URI = System.Environment.GetEnvironmentVariable(nameof(LAUNCHER_URI)) ?? LAUNCHER_URI;
         LAUNCHER_PATH = System.IO.Directory.GetParent(Application.StartupPath).Parent.FullName ?? "";
     }
 }

@@ -112,7 +112,8 @@ namespace Launcher
         void LauncherUpdate()
         {
             // 패쳐 실행
-            Process.Start(Application.StartupPath + "\\bin\\patcher\\Patcher.exe");
+            // Path.Combine: Mono looks for the patcher's dlls beside the last '/' of the path it is started with
+            Process.Start(Path.Combine(Application.StartupPath, "bin", "patcher", "Patcher.exe"));
 
             // 종료
             Application.Exit();

@@ -95,7 +95,8 @@ namespace Patcher
                 Progress(1f);
             }
 
-            Process.Start(Address.LAUNCHER_PATH + @"\Launcher.exe");
+            // Path.Combine: Mono looks for the launcher's dlls beside the last '/' of the path it is started with
+            Process.Start(Path.Combine(Address.LAUNCHER_PATH, "Launcher.exe"));
             Application.Exit();
         }        
 
