@@ -9,7 +9,7 @@ public class Address
     {
         LAUNCHER_URI = "https://cdn.updates.example/studybooster/launcher/release/ver{0}.zip";
         LAUNCHER_URI = System.Environment.GetEnvironmentVariable(nameof(LAUNCHER_URI)) ?? LAUNCHER_URI;
-        LAUNCHER_PATH = System.IO.Directory.GetParent(Application.StartupPath).Parent.FullName ?? "";
+        LAUNCHER_PATH = System.IO.Directory.GetParent(Application.StartupPath).Parent?.FullName ?? "";
     }
 }
 
