@@ -158,7 +158,7 @@ namespace Launcher
             zipTest.Close();
 
             // UnZip
-            using (ZipInputStream s = new ZipInputStream(File.OpenRead(zipPath)))
+            using (ZipInputStream s = new ZipInputStream(new FileStream(zipPath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete)))
             {
                 ZipEntry theEntry;
                 int fileCount = 0;

@@ -42,7 +42,7 @@ namespace Patcher
             int count = (int) zs.Count;
             zs.Close();
 
-            using (ZipInputStream s = new ZipInputStream(File.OpenRead(zipPath)))
+            using (ZipInputStream s = new ZipInputStream(new FileStream(zipPath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete)))
             {
                 ZipEntry theEntry;
                 int index = 0;
