@@ -93,6 +93,7 @@ namespace Launcher
                 {
                     MessageBox.Show(_versionData.errMsg, "Notice");
                     Application.Exit();
+                    throw new OperationCanceledException(_versionData.errMsg);
                 }
 
                 // local과 비교
