@@ -86,7 +86,32 @@ public class EndToEndTests : IDisposable
         Assert.Equal(new[] { launcherDir }, Directory.GetFileSystemEntries(top));
     }
 
-    void RunLauncher()
+    [Fact]
+    public void FailedCheckIsShownAndTheLauncherExits()
+    {
+        RunLauncher(answerNotice: true);
+
+        Assert.Equal(new[] { "/check" }, asked);
+    }
+
+    [Fact]
+    public void FailedLauncherDownloadIsShownAndThePatcherExits()
+    {
+        served["/check"] = Encoding.UTF8.GetBytes(Document.Replace("1000000", "1000001"));
+        File.WriteAllText(versionInfo, Document);
+
+        RunLauncher();
+
+        Assert.True(AnswerNotice(), "the patcher showed no notice");
+        for (int i = 0; i < 600 && Left().Any(); i++)
+        {
+            Thread.Sleep(100);
+        }
+        Assert.Empty(Left());
+        Assert.Contains("/launcher/ver1.0.0.zip", asked);
+    }
+
+    void RunLauncher(bool answerNotice = false)
     {
         var start = new ProcessStartInfo("mono", Path.Combine(launcherDir, "Launcher.exe")) { UseShellExecute = false };
         string url = listener.Prefixes.Single();
@@ -95,6 +120,10 @@ public class EndToEndTests : IDisposable
         start.EnvironmentVariables["LAUNCHER_URI"] = url + "launcher/ver{0}.zip";
         using (var launcher = Process.Start(start))
         {
+            if (answerNotice)
+            {
+                Assert.True(AnswerNotice(), "the launcher showed no notice");
+            }
             bool exited = launcher.WaitForExit(60000);
             if (!exited)
             {
@@ -129,6 +158,26 @@ public class EndToEndTests : IDisposable
             }
             context.Response.Close(body, false);
         }
+    }
+
+    /// <summary>
+    /// Presses Return in the "Notice" message box once it shows, as a user answers it.
+    /// </summary>
+    static bool AnswerNotice()
+    {
+        for (int i = 0; i < 300; i++)
+        {
+            using (var xdotool = Process.Start("xdotool", "search --name ^Notice$ windowfocus key Return"))
+            {
+                xdotool.WaitForExit();
+                if (xdotool.ExitCode == 0)
+                {
+                    return true;
+                }
+            }
+            Thread.Sleep(100);
+        }
+        return false;
     }
 
     static bool Appears(string file)
@@ -168,19 +217,35 @@ public class EndToEndTests : IDisposable
     }
 
     /// <summary>
-    /// Ends every process that the run left, the patcher and the programs it started among them.
+    /// The processes that the run left, the patcher and the programs it started among them.
     /// </summary>
-    public void Dispose()
+    List<Process> Left()
     {
-        listener.Close();
+        var left = new List<Process>();
         foreach (string process in Directory.GetDirectories("/proc"))
         {
             try
             {
                 if (File.ReadAllText(process + "/cmdline").Contains(top))
                 {
-                    Process.GetProcessById(int.Parse(Path.GetFileName(process))).Kill();
+                    left.Add(Process.GetProcessById(int.Parse(Path.GetFileName(process))));
                 }
+            }
+            catch (Exception)
+            {
+            }
+        }
+        return left;
+    }
+
+    public void Dispose()
+    {
+        listener.Close();
+        foreach (Process process in Left())
+        {
+            try
+            {
+                process.Kill();
             }
             catch (Exception)
             {

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -22,7 +23,13 @@ namespace Launcher
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-            Task.Run(() => { return MainProgressTask(); });
+            Task.Run(() => { return MainProgressTask(); }).ContinueWith(task =>
+            {
+                // 종료
+                Console.WriteLine(task.Exception.ToString());
+                MessageBox.Show("Retry again", "Notice");
+                Application.Exit();
+            }, CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         async Task MainProgressTask ()

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Core;
@@ -22,7 +23,12 @@ namespace Patcher
         {
             Task.Run(() => {
                 return DownloadLauncher();
-            });
+            }).ContinueWith(task =>
+            {
+                Console.WriteLine(task.Exception.ToString());
+                MessageBox.Show("Retry again", "Notice");
+                Application.Exit();
+            }, CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private async Task DownloadLauncher()
