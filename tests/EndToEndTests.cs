@@ -103,11 +103,7 @@ public class EndToEndTests : IDisposable
         RunLauncher();
 
         Assert.True(AnswerNotice(), "the patcher showed no notice");
-        for (int i = 0; i < 600 && Left().Any(); i++)
-        {
-            Thread.Sleep(100);
-        }
-        Assert.Empty(Left());
+        Assert.True(Eventually(() => !Left().Any()), "the patcher did not exit");
         Assert.Contains("/launcher/ver1.0.0.zip", asked);
     }
 
@@ -182,11 +178,16 @@ public class EndToEndTests : IDisposable
 
     static bool Appears(string file)
     {
-        for (int i = 0; i < 600 && !File.Exists(file); i++)
+        return Eventually(() => File.Exists(file));
+    }
+
+    static bool Eventually(Func<bool> done)
+    {
+        for (int i = 0; i < 600 && !done(); i++)
         {
             Thread.Sleep(100);
         }
-        return File.Exists(file);
+        return done();
     }
 
     static byte[] Zip(params (string name, byte[] data)[] entries)
