@@ -73,7 +73,7 @@ namespace Patcher
                         {
 
                             int size = 2048;
-                            byte[] data = new byte[2048];
+                            byte[] data = new byte[size];
                             while (true)
                             {
                                 size = s.Read(data, 0, data.Length);
