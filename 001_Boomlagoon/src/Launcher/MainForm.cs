@@ -194,7 +194,7 @@ namespace Launcher
                         }
 
                         fileCount++;
-                        float progress = (float)fileCount / (float)allFileCount;
+                        float progress = (float)fileCount / allFileCount;
                         Console.WriteLine($"{fileCount} / {allFileCount}");
                         Progress(progress);
                     }

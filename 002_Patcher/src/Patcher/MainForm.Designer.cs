@@ -78,7 +78,7 @@ namespace Patcher
             // 
             this.lbState.AutoSize = true;
             this.lbState.Font = new System.Drawing.Font("NanumSquare_ac Bold", 14F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((byte)(129)));
-            this.lbState.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(22)))), ((int)(((byte)(67)))), ((int)(((byte)(128)))));
+            this.lbState.ForeColor = System.Drawing.Color.FromArgb(22, 67, 128);
             this.lbState.Location = new System.Drawing.Point(79, 42);
             this.lbState.Name = "lbState";
             this.lbState.Size = new System.Drawing.Size(189, 16);
@@ -88,7 +88,7 @@ namespace Patcher
             // lbPrgress
             // 
             this.lbPrgress.Font = new System.Drawing.Font("NanumSquare_ac ExtraBold", 30F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel, ((byte)(129)));
-            this.lbPrgress.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(118)))), ((int)(((byte)(249)))));
+            this.lbPrgress.ForeColor = System.Drawing.Color.FromArgb(0, 118, 249);
             this.lbPrgress.Location = new System.Drawing.Point(298, 28);
             this.lbPrgress.Name = "lbPrgress";
             this.lbPrgress.Size = new System.Drawing.Size(105, 34);
