@@ -161,19 +161,14 @@ public class EndToEndTests : IDisposable
     /// </summary>
     static bool AnswerNotice()
     {
-        for (int i = 0; i < 300; i++)
+        return Eventually(() =>
         {
             using (var xdotool = Process.Start("xdotool", "search --name ^Notice$ windowfocus key Return"))
             {
                 xdotool.WaitForExit();
-                if (xdotool.ExitCode == 0)
-                {
-                    return true;
-                }
+                return xdotool.ExitCode == 0;
             }
-            Thread.Sleep(100);
-        }
-        return false;
+        }, 300);
     }
 
     static bool Appears(string file)
@@ -181,13 +176,20 @@ public class EndToEndTests : IDisposable
         return Eventually(() => File.Exists(file));
     }
 
-    static bool Eventually(Func<bool> done)
+    /// <summary>
+    /// Asks done up to tries times, 100 ms apart, and stops at its first true.
+    /// </summary>
+    static bool Eventually(Func<bool> done, int tries = 600)
     {
-        for (int i = 0; i < 600 && !done(); i++)
+        for (int i = 0; i < tries; i++)
         {
+            if (done())
+            {
+                return true;
+            }
             Thread.Sleep(100);
         }
-        return done();
+        return false;
     }
 
     static byte[] Zip(params (string name, byte[] data)[] entries)
